@@ -11,7 +11,7 @@ namespace Utils
   {
     internal static string GetMachineCode ( string sProductVer, string sProdKey )
     {
-      string[] macs = MacAddr.GetMacs();
+      string[] macs = MacAddresses.MacAddressReader.GetMacAddresses();
       StringBuilder sbMachineInfo = new StringBuilder();
 
       sbMachineInfo.Append( sProductVer );
@@ -76,7 +76,7 @@ namespace Utils
         string sMemo = saTemp[iReadIx];
         ++iReadIx;
 
-        string[] macs = MacAddr.GetMacs();
+        string[] macs = MacAddresses.MacAddressReader.GetMacAddresses();
         foreach (string sTmp in macs)
         {
           foreach ( string sTmp2 in saMacs )
