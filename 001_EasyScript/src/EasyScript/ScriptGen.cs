@@ -674,11 +674,8 @@ namespace EasyScript
                     sPath = sPath.Substring(0, nLen - 1);
 
                 // Consider relative paths...
-                for (int i = 0; i < sIncFile.Length; i++)
+                while (sIncFile.Length > 0 && sIncFile[0] == '.')
                 {
-                    if (sIncFile[i] != '.')
-                        break;
-
                     // Each leading "../" drops one folder and each "./" is removed. With current
                     // path c:/a/b, "../x.inc" gives c:/a/x.inc and "./x.inc" gives c:/a/b/x.inc.
                     if (sIncFile[0] == '.' && sIncFile[1] == '.' && sIncFile[2] == '/')
