@@ -75,9 +75,9 @@ namespace EasyScript
         /// </remarks>
         public void Reset()
         {
-            // Clears the output before the next run. TextStream.ToString reads up to Position,
-            // which SetLength(0) brings back to zero.
-            this.mBuffer.SetLength(0);
+            // Clears the output before the next run. A new buffer is taken, because the old
+            // one's writer can still hold text that it has not flushed yet.
+            this.mBuffer = new TextStream();
             CloseLogFile();
 
             // clear for next page
