@@ -35,12 +35,13 @@ namespace EasyScript.Tests
       s.BasePath = dir;
       s.RequestScript += name => name == "virtual.inc" ? "Host.Write(\"from event\");" : null;
 
-      string script = s.PrepareScript("A\n<%#include \"part.inc\"%>\n<%#include \"virtual.inc\"%>\nB");
+      string template = "<%= 1 %>\n<%#include \"part.inc\"%>\n<%#include \"virtual.inc\"%>\nB";
+      string script = s.PrepareScript(template);
 
       Assert.Contains("Host.Write(\"from file\");", script);
       Assert.Contains("Host.Write(\"from event\");", script);
-      s.RunScript("A\n<%#include \"part.inc\"%>\n<%#include \"virtual.inc\"%>\nB");
-      Assert.Equal("A\nfrom filefrom eventB", s.Output);
+      s.RunScript(template);
+      Assert.Equal("1from filefrom eventB", s.Output);
     }
 
     [Fact]

@@ -274,6 +274,7 @@ namespace EasyScript
                                 {
                                     // skip the cr/lf so code prints nicely in exe.
                                     i = k + 2;
+                                    bOnlyWhiteSpaceOnLine = true;
 
                                     if (bStartOfLine)
                                         this.mGen.Append("\r\n");
@@ -284,6 +285,7 @@ namespace EasyScript
                                 {
                                     // skip the  lf so code prints nicely in exe.
                                     i = k + 1;
+                                    bOnlyWhiteSpaceOnLine = true;
 
                                     if (bStartOfLine)
                                         this.mGen.Append("\n");
