@@ -10,6 +10,7 @@ using ScriptNET.Runtime;
 namespace EasyScript
 {
   [Guid("21D550DE-F2A7-4AB2-A4DD-65A82BAA2781")]
+  [LicenseProvider(typeof(RegLicenseProvider))]
   public class Scripter : System.ComponentModel.Component
   {
     public delegate string RequestScriptEventHandler(string sScriptName);
@@ -61,6 +62,7 @@ namespace EasyScript
 			{
         scriptGen = new ScriptGen();
         scriptGen.RequestScript += new ScriptGen.RequestScriptEventHandler(RequestScriptCallback);
+        license = LicenseManager.Validate(typeof(Scripter), this);
 			}
 			catch(Exception ex)
 			{
