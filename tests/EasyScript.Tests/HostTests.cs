@@ -8,6 +8,12 @@ namespace EasyScript.Tests
 {
   public class HostTests
   {
+    public HostTests()
+    {
+      // As the nag dialog's Trial button does, so that no dialog waits for a click.
+      RegLicenseProvider.Nagged = true;
+    }
+
     private static string Run(string template, string basePath = "")
     {
       Scripter s = new Scripter();

@@ -9,6 +9,12 @@ namespace EasyScript.Tests
 {
   public class ScripterTests
   {
+    public ScripterTests()
+    {
+      // As the nag dialog's Trial button does, so that no dialog waits for a click.
+      RegLicenseProvider.Nagged = true;
+    }
+
     [Fact]
     public void TemplateWritesTextCodeExpressionsAndLoop()
     {
