@@ -44,10 +44,10 @@ namespace TrialStorage {
 			try {
 				try {
 					try {
-						key = Registry.CurrentUser.OpenSubKey(StringTable.GetString(830), true);
+						key = Registry.CurrentUser.OpenSubKey(StringTable.Hm6EIAljY9(830), true);
 					} catch {
 					}
-					error = StringTable.GetString(922);
+					error = StringTable.Hm6EIAljY9(922);
 					if (key == null) {
 						throw new Exception(error);
 					}
@@ -59,7 +59,7 @@ namespace TrialStorage {
 						// becomes the start of the trial.
 						firstDay = (int)DateTime.Today.ToOADate();
 					} else {
-						error = StringTable.GetString(1034);
+						error = StringTable.Hm6EIAljY9(1034);
 						// The stored value must hold the run count and the first-use day number
 						// separated by a dot; any other shape fails the parse and reports message
 						// 1034.
@@ -67,7 +67,7 @@ namespace TrialStorage {
 						count = int.Parse(parts[0]);
 						firstDay = int.Parse(parts[1]);
 						DateTime firstDate = DateTime.FromOADate(firstDay);
-						error = StringTable.GetString(1144);
+						error = StringTable.Hm6EIAljY9(1144);
 						// The trial ends once more than 30 days have passed since the first day or
 						// the count exceeds 100, but only after more than 5 runs, so the first
 						// launches always pass.
@@ -77,7 +77,7 @@ namespace TrialStorage {
 							}
 						}
 					}
-					error = StringTable.GetString(1216);
+					error = StringTable.Hm6EIAljY9(1216);
 					// Every successful check adds one run, so each call counts as a launch.
 					StoreTrialState(valueName, key, count + 1, firstDay);
 				} finally {
@@ -95,17 +95,17 @@ namespace TrialStorage {
 		}
 
 		internal static void StoreTrialState(object valueName, object key, int count, int firstDay) {
-			string value = string.Format(StringTable.GetString(1324), count, firstDay);
+			string value = string.Format(StringTable.Hm6EIAljY9(1324), count, firstDay);
 			((RegistryKey)key).SetValue((string)valueName, value);
 		}
 
 		internal static bool VerifyLicense(object folderName, object fileName, object licenseKey) {
-			string error = StringTable.GetString(1342);
+			string error = StringTable.Hm6EIAljY9(1342);
 			try {
 				if (!AppDataFileExists(folderName, fileName)) {
 					throw new Exception(error);
 				}
-				error = StringTable.GetString(1378);
+				error = StringTable.Hm6EIAljY9(1378);
 				string text = ReadAppDataText(folderName, fileName);
 				// Clearing the message lets the specific reason from ValidateRecords pass through
 				// unchanged.
@@ -118,25 +118,25 @@ namespace TrialStorage {
 		}
 
 		internal static bool ValidateRecords(object text, object licenseKey) {
-			string error = StringTable.GetString(1462);
+			string error = StringTable.Hm6EIAljY9(1462);
 			try {
 				DocumentInfo record = (DocumentInfo)RecordSerializer.Deserialize(text, licenseKey);
 				DateTime? expiresAt = record.GetUpdatedAt();
 				// Dates are checked only when an expiry is set; an issue day later than today is
 				// also rejected.
 				if (expiresAt.HasValue && expiresAt.Value > DateTime.MinValue) {
-					error = StringTable.GetString(1518);
+					error = StringTable.Hm6EIAljY9(1518);
 					if (expiresAt.Value < DateTime.Now) {
 						throw new Exception(error);
 					}
-					error = StringTable.GetString(1570);
+					error = StringTable.Hm6EIAljY9(1570);
 					int today = (int)DateTime.Now.ToOADate();
 					int createdDay = (int)record.GetCreatedAt().Value.ToOADate();
 					if (createdDay > today) {
 						throw new Exception(error);
 					}
 				}
-				error = StringTable.GetString(1650);
+				error = StringTable.Hm6EIAljY9(1650);
 				bool found = false;
 				string[] macAddresses = (string[])MacAddressReader.GetMacAddresses();
 				for (int i = 0; i < macAddresses.Length && !found; i++) {

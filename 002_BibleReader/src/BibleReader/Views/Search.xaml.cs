@@ -92,11 +92,11 @@ namespace BibleReader.Views
 				}
 
 				FilterExpressionGroup searchCriteria = FilterExpressionGroup.Parse(whereClause.ToString());
-				Table matchingVerses = bibStudy.SelectRecords(searchCriteria);
+				FileDbNs.Table matchingVerses = bibStudy.SelectRecords(searchCriteria);
 				// This limits the second table to the books that have matching verses, so the join
 				// below only reads those books.
 				FilterExpression bibStudy1 = FilterExpression.CreateInExpressionFromTable("BookID", matchingVerses, "BookID");
-				Table matchingStudyNotes = bib.SelectRecords(bibStudy1);
+				FileDbNs.Table matchingStudyNotes = bib.SelectRecords(bibStudy1);
 				// This yields one row per matching verse, paired with its book's name.
 				var query =
 						from bookID in matchingVerses

@@ -83,7 +83,7 @@ namespace BibleReader.Views
 					catch (Exception ex)
 					{
 						string caption = (ex.InnerException != null) ? ex.InnerException.Message : ex.Message;
-						WpfMessageBox.Show(BibleReader.Windows.MainFrm.Instance, null, caption, WpfMessageBoxButtons.Ok, WpfMessageBoxImage.Error);
+						WpfMessageBox.Show(BibleReader.Windows.MainFrm.Instance, null, caption, WpfMessageBoxButtons.OK, WpfMessageBoxImage.Error);
 					}
 					finally
 					{
@@ -97,7 +97,7 @@ namespace BibleReader.Views
 			}
 			catch (Exception ex2)
 			{
-				WpfMessageBox.Show(BibleReader.Windows.MainFrm.Instance, null, ex2.Message, WpfMessageBoxButtons.Ok, WpfMessageBoxImage.Error);
+				WpfMessageBox.Show(BibleReader.Windows.MainFrm.Instance, null, ex2.Message, WpfMessageBoxButtons.OK, WpfMessageBoxImage.Error);
 			}
 		}
 

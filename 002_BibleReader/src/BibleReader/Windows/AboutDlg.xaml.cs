@@ -25,5 +25,14 @@ namespace BibleReader.Windows
         {
             DialogResult = false;
         }
+
+        /// <summary>
+        /// This dialog opens CenterOwner, so the main window becomes its owner.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static void PrepareWindow(object window)
+        {
+            ((Window)window).Owner = MainFrm.Instance;
+        }
     }
 }

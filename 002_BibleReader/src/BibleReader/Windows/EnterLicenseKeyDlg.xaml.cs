@@ -45,13 +45,13 @@ namespace BibleReader.Windows
                 string key = txtLicenseKey.Text.Trim();
                 if (key == "")
                 {
-                    MessageBox.Show(this, Resources2.StringTable.GetString(92), null, MessageBoxButton.OK, MessageBoxImage.Hand);
+                    MessageBox.Show(this, Resources2.StringTable.Hm6EIAljY9(92), null, MessageBoxButton.OK, MessageBoxImage.Hand);
                     return;
                 }
 
                 // If this throws, the next two lines are skipped: LicenseKey keeps its old value
                 // and the dialog stays open showing the message.
-                _license = RecordSerializer.ValidateLicenseKey(key, _productKey);
+                _license = (DocumentInfo)RecordSerializer.Deserialize(key, _productKey);
                 _licenseKey = key;
                 DialogResult = true;
             }
@@ -64,6 +64,15 @@ namespace BibleReader.Windows
         private void BtnCancel_Click(object sender, RoutedEventArgs e)
         {
             DialogResult = false;
+        }
+
+        /// <summary>
+        /// This dialog opens CenterOwner, so the main window becomes its owner.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static void PrepareWindow(object window)
+        {
+            ((Window)window).Owner = MainFrm.Instance;
         }
     }
 }

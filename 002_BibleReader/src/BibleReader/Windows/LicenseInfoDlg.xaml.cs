@@ -63,7 +63,7 @@ namespace BibleReader.Windows
                     {
                         // The key text is shown even if parsing it fails below.
                         this.txtLicenseKey.Text = this.licenseKey;
-                        this.licenseObj = (DocumentInfo)RecordSerializer.escl5guNty(this.licenseKey, this.productKey);
+                        this.licenseObj = (DocumentInfo)RecordSerializer.Deserialize(this.licenseKey, this.productKey);
                         this.DisplayData(this.licenseObj);
                         noLicense = false;
                     }
@@ -101,7 +101,7 @@ namespace BibleReader.Windows
             this.licenseObj = license;
 
             this.txtRegisteredTo.Text = this.licenseObj.GetOwner();
-            this.txtContactName.Text = this.licenseObj.MPalds8DlR();
+            this.txtContactName.Text = this.licenseObj.GetPath();
             this.txtEmail.Text = this.licenseObj.GetCategory();
             this.txtComputerName.Text = this.licenseObj.GetLabel();
             this.txtTransactionID.Text = this.licenseObj.GetComment();
@@ -155,11 +155,11 @@ namespace BibleReader.Windows
             // The key is taken only when the dialog returns true and the key validates. Otherwise
             // the form is left unchanged.
             licenseDlg.ShowDialog();
-            if (licenseDlg.DialogResult == true && TrialTracker.ValidateRecords(licenseDlg.t0KotoQFp(), this.productKey))
+            if (licenseDlg.DialogResult == true && TrialTracker.ValidateRecords(licenseDlg.LicenseKey, this.productKey))
             {
                 // licenseKey still holds the key read at load, so Register_Click sees a change and
                 // saves this one.
-                this.txtLicenseKey.Text = licenseDlg.t0KotoQFp();
+                this.txtLicenseKey.Text = licenseDlg.LicenseKey;
                 // DisplayData suppresses SetForm, so the machine ID is not rebuilt here.
                 this.DisplayData((DocumentInfo)licenseDlg.GetLicense());
             }

@@ -57,5 +57,14 @@ namespace BibleReader.Windows
                 MessageBox.Show(this, ex.Message, null, MessageBoxButton.OK, MessageBoxImage.Hand);
             }
         }
+
+        /// <summary>
+        /// This dialog opens CenterOwner, so the main window becomes its owner.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static void InitializeWindow(object window)
+        {
+            ((Window)window).Owner = MainFrm.Instance;
+        }
     }
 }
