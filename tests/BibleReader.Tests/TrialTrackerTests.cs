@@ -1,7 +1,6 @@
 using System;
 using App.Records;
 using DocumentModel;
-using MacAddresses;
 using TrialStorage;
 using Xunit;
 
@@ -18,8 +17,9 @@ namespace BibleReader.Tests
       DocumentInfo info = new DocumentInfo();
       info.Version = "1.0";
       info.SetOwner("Ann");
+      // This computer's name: enough for ValidateRecords to take a licence as this machine's.
       info.SetLabel(Environment.MachineName);
-      info.Tag = MacAddressReader.GetMacAddresses();
+      info.Tag = new string[0];
       string machineId = (string)RecordSerializer.SerializeRecord(info, PRODUCT_KEY);
 
       Assert.Throws<Exception>(() => TrialTracker.ValidateRecords(machineId, PRODUCT_KEY));

@@ -55,7 +55,7 @@ namespace BibleReader.Windows
 
     internal string GetBaseDataFolder()
     {
-      return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BibleReader.exe");
+      return AppDomain.CurrentDomain.BaseDirectory;
     }
 
     internal FileDb OpenBookDatabase(string dbName)
