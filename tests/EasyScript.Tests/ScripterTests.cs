@@ -41,13 +41,14 @@ namespace EasyScript.Tests
       s.BasePath = dir;
       s.RequestScript += name => name == "virtual.inc" ? "Host.Write(\"from event\");" : null;
 
-      string template = "<%= 1 %>\n<%#include \"part.inc\"%>\n<%#include \"virtual.inc\"%>\nB";
+      // The last include ends the template, with no line break after it.
+      string template = "<%= 1 %>\n<%#include \"part.inc\"%>\nB\n<%#include \"virtual.inc\"%>";
       string script = s.PrepareScript(template);
 
       Assert.Contains("Host.Write(\"from file\");", script);
       Assert.Contains("Host.Write(\"from event\");", script);
       s.RunScript(template);
-      Assert.Equal("1from filefrom eventB", s.Output);
+      Assert.Equal("1from fileB\nfrom event", s.Output);
     }
 
     [Fact]

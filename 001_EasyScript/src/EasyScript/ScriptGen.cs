@@ -155,7 +155,7 @@ namespace EasyScript
         private bool SkipWhiteSpaceAndCarriageReturn(string sScript, ref int i, ref bool bCollectingTextToOutput)
         {
             // (space, tab, cr, lf)
-            while ((IsWhiteSpace(sScript[i]) || sScript[i] == '\r' || sScript[i] == '\n') && i < sScript.Length)
+            while (i < sScript.Length && (IsWhiteSpace(sScript[i]) || sScript[i] == '\r' || sScript[i] == '\n'))
             {
                 i++;
                 if (i >= sScript.Length)
