@@ -173,7 +173,8 @@ namespace FileDbNs
   }
 
   /// <summary>
-  /// One comparison of a field with a value: = &lt;&gt; != &lt; &lt;= &gt; &gt;=, or IN a list.
+  /// One comparison of a field with a value (= &lt;&gt; != &lt; &lt;= &gt; &gt;=), or with every value
+  /// of another table's field (IN).
   /// Int32 fields compare as numbers, String fields as ordinal text.
   /// </summary>
   public class FilterExpression : Filter
@@ -190,7 +191,7 @@ namespace FileDbNs
     }
 
     /// <summary>
-    /// Parses one comparison, such as BookID=43, [Name] &lt;&gt; 'Acts' or Chapter IN (1, 2).
+    /// Parses one comparison, such as BookID=43 or [Name] &lt;&gt; 'Acts'.
     /// </summary>
     public static FilterExpression Parse(string expression)
     {
@@ -265,7 +266,7 @@ namespace FileDbNs
   internal class FilterParser
   {
     private static readonly string[] sOperators = { "=", "<>", "!=", "<", "<=", ">", ">=" };
-    private const string SINGLE = "(),";
+    private const string SINGLE = "()";
     private const string OPERATOR_CHARS = "=<>!";
 
     private readonly string mText;
@@ -273,7 +274,7 @@ namespace FileDbNs
     private int mPos;
 
     /// <summary>
-    /// Tokens: ( ) , operators, quoted text (kept with its quotes), [bracketed names] and words.
+    /// Tokens: ( ) operators, quoted text (kept with its quotes), [bracketed names] and words.
     /// </summary>
     internal FilterParser(string text)
     {
@@ -378,16 +379,6 @@ namespace FileDbNs
     internal FilterExpression Comparison()
     {
       string field = Next().Trim('[', ']');
-      if (Accept("IN"))
-      {
-        List<object> values = new List<object>();
-        Expect("(");
-        do
-          values.Add(Value());
-        while (Accept(","));
-        Expect(")");
-        return new FilterExpression(field, "IN", values.ToArray());
-      }
       string op = Next();
       if (Array.IndexOf(sOperators, op) < 0)
         throw Error("unknown operator " + op);

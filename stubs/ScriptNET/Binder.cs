@@ -194,23 +194,6 @@ namespace ScriptNET
       throw ScriptException.At(line, "Unknown member " + target.GetType().Name + "." + name);
     }
 
-    internal static void SetMember(object target, string name, object value, int line)
-    {
-      CheckTarget(target, name, line);
-      object converted;
-      PropertyInfo p = FindProperty(target, name);
-      FieldInfo f = target.GetType().GetField(name, PUBLIC_INSTANCE);
-      Type type = p != null ? p.PropertyType : f != null ? f.FieldType : null;
-      if (type == null || (p != null && !p.CanWrite))
-        throw ScriptException.At(line, "Unknown or read-only member " + target.GetType().Name + "." + name);
-      if (Fit(value, type, out converted) < 0)
-        throw ScriptException.At(line, "Value does not fit " + target.GetType().Name + "." + name);
-      if (p != null)
-        Invoke(() => { p.SetValue(target, converted, null); return null; }, line);
-      else
-        f.SetValue(target, converted);
-    }
-
     private static PropertyInfo FindProperty(object target, string name)
     {
       foreach (PropertyInfo p in target.GetType().GetProperties(PUBLIC_INSTANCE))
@@ -222,22 +205,17 @@ namespace ScriptNET
     }
 
     /// <summary>
-    /// Reads, or with set writes, target[args]: arrays by position, anything else through its
-    /// best fitting indexer (lists, dictionaries, strings, records).
+    /// Reads target[args]: arrays by position, anything else through its best fitting indexer
+    /// (lists, dictionaries, strings, records).
     /// </summary>
-    internal static object Index(object target, object[] args, int line, bool set, object value)
+    internal static object Index(object target, object[] args, int line)
     {
       CheckTarget(target, "[]", line);
       Array array = target as Array;
       if (array != null)
       {
         int[] at = Array.ConvertAll(args, a => Convert.ToInt32(a));
-        return Invoke(() =>
-        {
-          if (set)
-            array.SetValue(value, at);
-          return array.GetValue(at);
-        }, line);
+        return Invoke(() => array.GetValue(at), line);
       }
       PropertyInfo best = null;
       object[] bestArgs = null;
@@ -246,7 +224,7 @@ namespace ScriptNET
       {
         object[] converted;
         int fit = Fit(p.GetIndexParameters(), args, out converted);
-        if (args.Length > 0 && fit > bestFit && (set ? p.CanWrite : p.CanRead))
+        if (args.Length > 0 && fit > bestFit && p.CanRead)
         {
           best = p;
           bestArgs = converted;
@@ -255,13 +233,7 @@ namespace ScriptNET
       }
       if (best == null)
         throw ScriptException.At(line, target.GetType().Name + " has no indexer for these arguments");
-      return Invoke(() =>
-      {
-        if (!set)
-          return best.GetValue(target, bestArgs);
-        best.SetValue(target, value, bestArgs);
-        return value;
-      }, line);
+      return Invoke(() => best.GetValue(target, bestArgs), line);
     }
 
     #endregion

@@ -14,7 +14,7 @@ using ScriptNET.Runtime;
 namespace ScriptNET
 {
   /// <summary>
-  /// A parsed expression: Get reads its value, and Set, where it can be assigned, writes one.
+  /// A parsed expression: Get reads its value, and Set, for a name, assigns one.
   /// </summary>
   internal class Expr
   {
@@ -355,14 +355,12 @@ namespace ScriptNET
             e = new Expr(c => Binder.Call(target.Get(c), name, Evaluate(args, c), line));
           }
           else
-            e = new Expr(c => Binder.GetMember(target.Get(c), name, line),
-                         (c, v) => Binder.SetMember(target.Get(c), name, v, line));
+            e = new Expr(c => Binder.GetMember(target.Get(c), name, line));
         }
         else if (At("["))
         {
           List<Expr> args = Arguments("[", "]");
-          e = new Expr(c => Binder.Index(target.Get(c), Evaluate(args, c), line, false, null),
-                       (c, v) => Binder.Index(target.Get(c), Evaluate(args, c), line, true, v));
+          e = new Expr(c => Binder.Index(target.Get(c), Evaluate(args, c), line));
         }
         else
           return e;
