@@ -1,4 +1,7 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using EasyScript;
 using Utils;
@@ -26,9 +29,9 @@ namespace EasyScript.Tests
     public void MapPathResolvesRelativeAndRootedForms()
     {
       string output = Run("<%= Host.MapPath(\"../x.inc\") %>|<%= Host.MapPath(\"./x.inc\") %>|<%= Host.MapPath(\"../../x.inc\") %>|"
-        + "<%= Host.MapPath(\"x.inc\") %>|<%= Host.MapPath(\"/x.inc\") %>|<%= Host.MapPath(\"d:/y.inc\") %>|<%= Host.MapPath(\"//srv/y.inc\") %>", "c:/a/b");
+        + "<%= Host.MapPath(\"x.inc\") %>|<%= Host.MapPath(\"./.x.inc\") %>|<%= Host.MapPath(\"/x.inc\") %>|<%= Host.MapPath(\"d:/y.inc\") %>|<%= Host.MapPath(\"//srv/y.inc\") %>", "c:/a/b");
 
-      Assert.Equal("c:/a/x.inc|c:/a/b/x.inc|c:/x.inc|c:/a/b/x.inc|c:/a/b/x.inc|d:/y.inc|//srv/y.inc", output);
+      Assert.Equal("c:/a/x.inc|c:/a/b/x.inc|c:/x.inc|c:/a/b/x.inc|c:/a/b/.x.inc|c:/a/b/x.inc|d:/y.inc|//srv/y.inc", output);
     }
 
     [Fact]
@@ -43,6 +46,29 @@ namespace EasyScript.Tests
     public void ResetClearsOutput()
     {
       Assert.Equal("after", Run("<% Host.Write(\"before\"); Host.Reset(); Host.Write(\"after\"); %>"));
+    }
+
+    [Fact]
+    public void FinalizerLeavesAnOpenLogFileAlone()
+    {
+      // Hosts dropped with their log still open: the writer's file stream can be finalized first,
+      // and closing the writer then throws on the finalizer thread, which ends the process.
+      string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+      OpenLogsAndDrop(dir);
+      GC.Collect();
+      GC.WaitForPendingFinalizers();
+      Directory.Delete(dir, true);
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private static void OpenLogsAndDrop(string dir)
+    {
+      for (int i = 0; i < 20; i++)
+      {
+        Host host = new Host(null, "", "");
+        Assert.True(host.OpenLogFile(Path.Combine(dir, i + ".log"), false));
+        host.Log("entry");
+      }
     }
 
     [Fact]

@@ -49,6 +49,28 @@ namespace EasyScript.Tests
       Assert.Contains("Host.Write(\"from event\");", script);
       s.RunScript(template);
       Assert.Equal("1from fileB\nfrom event", s.Output);
+
+      // An include on the last line may be followed by a line break, and a file may be included
+      // more than once in turn; a file that includes itself is refused.
+      script = s.PrepareScript("<%#include \"part.inc\"%>\n<%#include \"part.inc\"%>\n");
+      Assert.Equal(2, script.Split(new[] { "from file" }, StringSplitOptions.None).Length - 1);
+      File.WriteAllText(Path.Combine(dir, "self.inc"), "Host.Write(1);\n#include \"self.inc\"\n");
+      Assert.Contains("Recursive", Assert.Throws<EasyScriptException>(() => s.PrepareScript("<%#include \"self.inc\"%>")).Message);
+    }
+
+    [Fact]
+    public void IncludeWithoutBasePathIsReadBesideEasyScript()
+    {
+      string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "beside.inc");
+      File.WriteAllText(file, "Host.Write(\"beside\");");
+      try
+      {
+        Assert.Contains("Host.Write(\"beside\");", new Scripter().PrepareScript("<%#include \"beside.inc\"%>"));
+      }
+      finally
+      {
+        File.Delete(file);
+      }
     }
 
     [Fact]

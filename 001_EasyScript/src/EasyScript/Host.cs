@@ -53,11 +53,13 @@ namespace EasyScript
         }
 
         /// <summary>
-        /// Only the log file needs releasing. The disposed flag makes repeated calls harmless.
+        /// Only the log file needs releasing, and only from Dispose: by the time the finalizer
+        /// runs, the writer's file stream may already be finalized, and the file stream closes its
+        /// own handle. The disposed flag makes repeated calls harmless.
         /// </summary>
         private void Dispose(bool disposing)
         {
-            if (!this.disposed)
+            if (!this.disposed && disposing)
             {
                 CloseLogFile();
             }
@@ -158,12 +160,13 @@ namespace EasyScript
         }
 
         /// <summary>
-        /// Any exception from opening is swallowed. The caller only gets false, and mLogWriter
-        /// stays as it was.
+        /// A log that is already open is closed first. Any exception from opening is swallowed.
+        /// The caller only gets false, and no log is open then.
         /// </summary>
         public bool OpenLogFile(string sName, bool bAppend)
         {
             bool bOK = false;
+            CloseLogFile();
             // last argument sets unicode
             try
             {

@@ -206,8 +206,10 @@ namespace EasyScript
                         if (sCollectText.Length > 0)
                             FlushAccumulator(mGen, sCollectText, bStartOfLine);
 
-                        // skip '<%'
+                        // skip '<%'; a '<%' that ends the text opens nothing
                         i += 2;
+                        if (i >= nLen)
+                            break;
 
                         // to detect if it's a directive
                         if (sScript[i] != '#')
@@ -443,7 +445,7 @@ namespace EasyScript
                     return bError;
                 }
 
-                while (sScript[j] != ' ' && sScript[j] != '=' && sScript[j] != '\t' && sScript[j] != '\r' && sScript[j] != '\n' && j < nLen)
+                while (j < nLen && sScript[j] != ' ' && sScript[j] != '=' && sScript[j] != '\t' && sScript[j] != '\r' && sScript[j] != '\n')
                 {
                     sDirective.Append(sScript[j]);
                     j++;
@@ -489,7 +491,7 @@ namespace EasyScript
                     if (String.Compare(sDir, "include", true) == 0)
                     {
                         bInclude = true;
-                        sParms = sParm;
+                        sParms = sParm ?? "";
                     }
                     else
                     {
@@ -501,8 +503,9 @@ namespace EasyScript
 
                     bool bEmptyDirectiveLine = true;
 
-                    // skip over whitespace and CR/LF as long as is possible
-                    if (SkipWhiteSpaceAndCarriageReturn(sScript, ref j, ref bEmptyDirectiveLine))
+                    // skip over whitespace and CR/LF as long as is possible; a directive on the
+                    // last line is taken too, whether a line break follows it or not
+                    if (SkipWhiteSpaceAndCarriageReturn(sScript, ref j, ref bEmptyDirectiveLine) || j >= nLen)
                     {
 
                         i = j;
@@ -551,7 +554,7 @@ namespace EasyScript
                                 // mapped directory, otherwise if we ever attempt to execute while running in
                                 // m/s we will fail to get the remote rooted path...
 
-                                string sPath = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().CodeBase);
+                                string sPath = System.IO.Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath);
                                 this.mBasePath = sPath.Replace('\\', '/');
                                 sBasePath = this.mBasePath;
                             }
@@ -574,19 +577,26 @@ namespace EasyScript
 
 
                         int nStamp = 0;
-                        // Records each included path. A path already present is not added again,
-                        // so repeat includes do not make Add throw.
+                        // Holds the paths of the includes being parsed, from the outermost down.
+                        // A path already present includes itself, directly or through others.
+                        // Each path is taken out again when its parse ends, so the same file can be
+                        // included more than once in turn.
                         bError = includes.TryGetValue(sParms, out nStamp);
-                        if (!bError)
+                        if (bError)
                         {
-                            includes.Add(sParms, nStamp);
+                            string sErr = String.Format("Recursive #include script:\r\n\r\n{0}", sParms);
+                            mGen.Append("\r\n\r\n");
+                            mGen.Append(sErr);
+                            throw new Exception(sErr);
                         }
+                        includes.Add(sParms, nStamp);
                         int nLast = sParms.LastIndexOf('/');
                         // Nested includes resolve relative to the including file's folder, e.g.
                         // c:/s/inc/a.inc gives c:/s/inc.
                         string sCurPath = nLast < 0 ? sParms : sParms.Substring(0, nLast);
 
                         ParseScript(sCurPath, sScriptData, sScriptData.Length, includes, ++nIncludeLevel, ref bCollectTextToOutput, true);
+                        includes.Remove(sParms);
                         bError = true;
                     }
                 }
@@ -676,7 +686,7 @@ namespace EasyScript
                     sPath = sPath.Substring(0, nLen - 1);
 
                 // Consider relative paths...
-                while (sIncFile.Length > 0 && sIncFile[0] == '.')
+                while (sIncFile.StartsWith("./") || sIncFile.StartsWith("../"))
                 {
                     // Each leading "../" drops one folder and each "./" is removed. With current
                     // path c:/a/b, "../x.inc" gives c:/a/x.inc and "./x.inc" gives c:/a/b/x.inc.

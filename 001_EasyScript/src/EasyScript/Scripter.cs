@@ -436,7 +436,7 @@ namespace EasyScript
     }
 
     internal EasyScriptException(Exception ex)
-      : base(ex.Message, ex.InnerException)
+      : base(ex.Message, ex.InnerException ?? ex)
     {
     }
 
