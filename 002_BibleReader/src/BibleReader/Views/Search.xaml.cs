@@ -46,22 +46,23 @@ namespace BibleReader.Views
 				bibStudy = BibleReader.Windows.MainFrm.Instance.OpenBookDatabase(BibleReader.Windows.MainFrm.Instance.GetDataPath() + "BibleStudy.mrdb");
 				StringBuilder whereClause = new StringBuilder();
 				if ((RadOT.IsChecked == true) || (RadNT.IsChecked == true))
-					whereClause.Append("bi.[testament] = ");
+					whereClause.Append("(");
 				if (srch.ToCharArray()[0] == '"')
 				{   // Exact phrase search
 					// The phrase is the text after the first quote mark, up to the next one if
 					// there is one.
 					string[] phrases = srch.Split('"');
 					whereClause.Append("((INSTR(UCase(dt.[text]), ");
-					whereClause.Append(phrases[1]);
+					whereClause.Append("'" + phrases[1].ToUpper().Replace("'", "''") + "'");
 					whereClause.Append(") > 0))");
 				}
 				else
 				{   // Words
-					string[] searchTerms = srch.Split(' ');
+					string[] searchTerms = srch.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 					foreach (string searchTerm in searchTerms)
 					{
-						// A joiner goes in only after the clause already holds some text.
+						// A joiner goes in only after the clause already holds a term, past the
+						// opening parenthesis that a testament scope puts first.
 						if (whereClause.Length > 1)
 						{
 							if (RadAllWords.IsChecked == true)
@@ -74,17 +75,15 @@ namespace BibleReader.Views
 							whereClause.Append(" dt.[word] = ");
 						else
 							whereClause.Append(" INSTR(dt.[word], ");
-						whereClause.Append(searchTerm);
-						if (RadWholeWords.IsChecked == true)
-							whereClause.Append(" dt.[word] = ");
-						else
-							whereClause.Append(" INSTR(dt.[word], ");
+						whereClause.Append("'" + searchTerm.Replace("'", "''") + "'");
+						if (RadWholeWords.IsChecked != true)
+							whereClause.Append(") > 0");
 						whereClause.Append(")");    // End of user specified term
 					}
 				}
 				if ((RadOT.IsChecked == true) || (RadNT.IsChecked == true))
 				{
-					whereClause.Append(" AND ");
+					whereClause.Append(") AND ");
 					if (RadOT.IsChecked == true)
 						whereClause.Append(" bi.[testament] = 'OT' ");
 					else if (RadNT.IsChecked == true)

@@ -283,8 +283,10 @@ namespace BibleReader.Windows
     {
       StreamResourceInfo resource = System.Windows.Application.GetResourceStream(new Uri(resourceName, UriKind.Relative));
 
-      System.IO.TextReader reader = new StreamReader(resource.Stream);
-      return reader.ReadToEnd();
+      using (System.IO.TextReader reader = new StreamReader(resource.Stream))
+      {
+        return reader.ReadToEnd();
+      }
     }
 
     internal void HideSplash()
