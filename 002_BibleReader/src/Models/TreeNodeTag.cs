@@ -1,5 +1,3 @@
-using TreeNodeKind = NodeKind.oXCYUFGINrYj2cEqGF;
-
 namespace Models
 {
     /// <summary>
@@ -17,16 +15,13 @@ namespace Models
 
         internal int ID { get; }
 
-        internal TreeNodeKind UIr9PmTgLk()
+        internal TreeNodeKind GetKind()
         {
             return kind;
         }
     }
-}
 
-namespace NodeKind
-{
-    internal enum oXCYUFGINrYj2cEqGF
+    internal enum TreeNodeKind
     {
         None,
         Group,

@@ -9,7 +9,6 @@ using System.Windows.Input;
 using WpfUtils;
 using Models;
 using Resources2;
-using TreeNodeKind = NodeKind.oXCYUFGINrYj2cEqGF;
 
 namespace BibleReader.Views
 {
@@ -42,7 +41,7 @@ namespace BibleReader.Views
       InitializeComponent();
     }
 
-    private void LeftPaneLoaded(object e, RoutedEventArgs o)
+    private void LeftPaneLoaded(object sender, RoutedEventArgs e)
     {
     }
 
@@ -62,7 +61,7 @@ namespace BibleReader.Views
           version = MainFrm.Instance.OpenBookDatabase(MainFrm.Instance.GetDataPath() + StringTable.Hm6EIAljY9(2456));
           idx = MainFrm.Instance.OpenBookDatabase(MainFrm.Instance.GetDataPath() + StringTable.Hm6EIAljY9(2470));
           FilterExpression filterOT = FilterExpression.Parse("myGroup=1");
-          Table tblOT = (Table)version.SelectRecords(filterOT);
+          Table tblOT = version.SelectRecords(filterOT);
           foreach (Record rec in tblOT)
           {
             TreeViewItem nodeGroup = new TreeViewItem();
@@ -73,7 +72,7 @@ namespace BibleReader.Views
             string nGroup = string.Format("myGroup={0}", groupNode);
             FilterExpressionGroup filter = FilterExpressionGroup.Parse(nGroup);
             // The group's books come from the second database; only the myN field is fetched.
-            Table tblGroup = (Table)idx.SelectRecords(filter, new string[] { "myN" });
+            Table tblGroup = idx.SelectRecords(filter, new string[] { "myN" });
             foreach (Record recBook in tblGroup)
             {
               TreeViewItem nodeBook = new TreeViewItem();
@@ -84,7 +83,7 @@ namespace BibleReader.Views
             }
           }
           FilterExpression filterNT = FilterExpression.Parse("myGroup=2");
-          Table tblNT = (Table)version.SelectRecords(filterNT);
+          Table tblNT = version.SelectRecords(filterNT);
           foreach (Record rec in tblNT)
           {
             TreeViewItem nodeGroup = new TreeViewItem();
@@ -94,7 +93,7 @@ namespace BibleReader.Views
             TvNT.Items.Add(nodeGroup);
             string nGroup = string.Format("myGroup={0}", groupNode);
             FilterExpressionGroup filter = FilterExpressionGroup.Parse(nGroup);
-            Table tblGroup = (Table)idx.SelectRecords(filter, new string[] { "myN" });
+            Table tblGroup = idx.SelectRecords(filter, new string[] { "myN" });
             foreach (Record recBook in tblGroup)
             {
               TreeViewItem nodeBook = new TreeViewItem();
@@ -120,7 +119,7 @@ namespace BibleReader.Views
       }
     }
 
-    internal void RunSearch(object e, RoutedEventArgs o)
+    internal void RunSearch(object sender, RoutedEventArgs e)
     {
       Cursor = Cursors.Wait;
       try
@@ -173,34 +172,34 @@ namespace BibleReader.Views
     /// case, or -1 if none does. For a 6-character entry and typed "ab", only the entry's first 2
     /// characters are compared. Typed text longer than an entry never matches it.
     /// </summary>
-    private int BuildBookNos(string e)
+    private int BuildBookNos(string sBook)
     {
-      e = e.Replace(" ", "");
-      int o = e.Length;
+      sBook = sBook.Replace(" ", "");
+      int nLen = sBook.Length;
       for (int i = 0; i < BookNames.GetLength(0); i++)
       {
-        string z = StringTable.Hm6EIAljY9(BookNames[i, 0]);
-        if (String.Compare(z.Substring(0, Math.Min(o, z.Length)), e, true) == 0)
+        string sName = StringTable.Hm6EIAljY9(BookNames[i, 0]);
+        if (String.Compare(sName.Substring(0, Math.Min(nLen, sName.Length)), sBook, true) == 0)
           return BookNames[i, 1];
       }
       return -1;
     }
 
-    private void TvSelectedItemChanged(object e, RoutedPropertyChangedEventArgs<object> o)
+    private void TvSelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
     {
       this.Cursor = Cursors.Wait;
       try
       {
-        TreeViewItem item = o.NewValue as TreeViewItem;
+        TreeViewItem item = e.NewValue as TreeViewItem;
         if (item != null && item.Tag != null)
         {
           TreeNodeTag node = item.Tag as TreeNodeTag;
           // The first tab is selected before the passage opens.
           MainFrm.Instance.Tabs.SelectedIndex = 0;
-          if (node.UIr9PmTgLk() != TreeNodeKind.None)
+          if (node.GetKind() != TreeNodeKind.None)
           {
             string url = null;
-            if (node.UIr9PmTgLk() == TreeNodeKind.Group)
+            if (node.GetKind() == TreeNodeKind.Group)
             {
               // A group node opens its first book at chapter 1.
               url = string.Format("{0} 1 1", node.ID);
@@ -225,26 +224,26 @@ namespace BibleReader.Views
       this.Cursor = Cursors.Arrow;
     }
 
-    private void TbFindInBible_KeyDown(object e, KeyEventArgs o)
+    private void TbFindInBible_KeyDown(object sender, KeyEventArgs e)
     {
       // Only Return starts a search; other keys are left to the text box.
-      if (o.Key != Key.Return)
+      if (e.Key != Key.Return)
       {
         return;
       }
-      this.RunSearch(e, o);
+      this.RunSearch(sender, e);
     }
 
-    private void CmbVersionSelectionChanged(object e, SelectionChangedEventArgs o)
+    private void CmbVersionSelectionChanged(object sender, SelectionChangedEventArgs e)
     {
       MainFrm.Instance.SetDataPath((string)(CmbVersion.SelectedItem as ComboBoxItem).Tag);
     }
 
-    private void mnAbout_Click(object e, RoutedEventArgs o)
+    private void mnAbout_Click(object sender, RoutedEventArgs e)
     {
-      AboutDlg z = new AboutDlg();
-      z.Owner = MainFrm.Instance;
-      z.ShowDialog();
+      AboutDlg dlg = new AboutDlg();
+      dlg.Owner = MainFrm.Instance;
+      dlg.ShowDialog();
     }
   }
 }
