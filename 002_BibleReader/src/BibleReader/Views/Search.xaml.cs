@@ -47,7 +47,7 @@ namespace BibleReader.Views
 				StringBuilder whereClause = new StringBuilder();
 				if ((RadOT.IsChecked == true) || (RadNT.IsChecked == true))
 					whereClause.Append("(");
-				if (srch.ToCharArray()[0] == '"')
+				if (srch[0] == '"')
 				{   // Exact phrase search
 					// The phrase is the text after the first quote mark, up to the next one if
 					// there is one.
@@ -94,31 +94,26 @@ namespace BibleReader.Views
 				FileDbNs.Table matchingVerses = bibStudy.SelectRecords(searchCriteria);
 				// This limits the second table to the books that have matching verses, so the join
 				// below only reads those books.
-				FilterExpression bibStudy1 = FilterExpression.CreateInExpressionFromTable("BookID", matchingVerses, "BookID");
-				FileDbNs.Table matchingStudyNotes = bib.SelectRecords(bibStudy1);
+				FilterExpression matchingBooksFilter = FilterExpression.CreateInExpressionFromTable("BookID", matchingVerses, "BookID");
+				FileDbNs.Table matchingBooks = bib.SelectRecords(matchingBooksFilter);
 				// This yields one row per matching verse, paired with its book's name.
 				var query =
-						from bookID in matchingVerses
-						join study in matchingStudyNotes on bookID["BookID"] equals study["BookID"]
+						from verse in matchingVerses
+						join book in matchingBooks on verse["BookID"] equals book["BookID"]
 						select new
 						{
-							BookID = study["BookID"],
-							Name = study["Name"],
-							Chapter = bookID["Chapter"],
-							Verse = bookID["Verse"],
-							Text = bookID["Study"],
+							BookID = book["BookID"],
+							Name = book["Name"],
+							Chapter = verse["Chapter"],
+							Verse = verse["Verse"],
+							Text = verse["Study"],
 						};
 				Fields fields = new Fields(5);
-				Field field = new Field("BookID", DataTypeEnum.Int32, 0);
-				fields.Add(field);
-				field = new Field("Name", DataTypeEnum.String, 1);
-				fields.Add(field);
-				field = new Field("Chapter", DataTypeEnum.Int32, 2);
-				fields.Add(field);
-				field = new Field("Verse", DataTypeEnum.Int32, 3);
-				fields.Add(field);
-				field = new Field("Study", DataTypeEnum.String, 4);
-				fields.Add(field);
+				fields.Add(new Field("BookID", DataTypeEnum.Int32, 0));
+				fields.Add(new Field("Name", DataTypeEnum.String, 1));
+				fields.Add(new Field("Chapter", DataTypeEnum.Int32, 2));
+				fields.Add(new Field("Verse", DataTypeEnum.Int32, 3));
+				fields.Add(new Field("Study", DataTypeEnum.String, 4));
 
 				Record rec = null;
 				Records resultsRecords = new Records(matchingVerses.Count);
@@ -135,7 +130,7 @@ namespace BibleReader.Views
 
 				List<EasyScript.Parameter> parameters = new List<EasyScript.Parameter>();
 				parameters.Add(new EasyScript.Parameter("Table", resultsRecords));
-				string scriptText = (string)(BibleReader.Windows.MainFrm.Instance).ReadResourceText("Wpf.Search.SmartHdr.search.ezs");
+				string scriptText = BibleReader.Windows.MainFrm.Instance.ReadResourceText("Wpf.Search.SmartHdr.search.ezs");
 				scpStudy.RunScript(scriptText, parameters);
 				MemoryStream stream = new MemoryStream();
 				StreamWriter writer = new StreamWriter(stream);
@@ -190,8 +185,8 @@ namespace BibleReader.Views
 				string lastValue = parms[2];
 				// For example, bookID 43 and firstValue 3 give "<Link-43;3<>".
 				string tag = string.Format(@"<Link-{0};{1}<>", bookID, firstValue);
-				(BibleReader.Windows.MainFrm.Instance).RunVerseExport(tag, int.Parse(bookID), int.Parse(firstValue), int.Parse(lastValue));
-				(BibleReader.Windows.MainFrm.Instance.Tabs as System.Windows.Controls.TabControl).SelectedIndex = 0;
+				BibleReader.Windows.MainFrm.Instance.RunVerseExport(tag, int.Parse(bookID), int.Parse(firstValue), int.Parse(lastValue));
+				BibleReader.Windows.MainFrm.Instance.Tabs.SelectedIndex = 0;
 			}
 			catch (Exception ex)
 			{

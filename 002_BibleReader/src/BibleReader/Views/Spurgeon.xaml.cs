@@ -24,23 +24,23 @@ namespace BibleReader.Views
 			this.InitializeComponent();
 		}
 
-		private void Spurgeon_Loaded(object e, RoutedEventArgs o)
+		private void Spurgeon_Loaded(object sender, RoutedEventArgs e)
 		{
 			this.RadMorning.IsChecked = this.isMorning;
 			this.DisplayDate.SelectedDate = DateTime.Now.Date;
 		}
 
-		private void RadMorning_Checked(object e, RoutedEventArgs o)
+		private void RadMorning_Checked(object sender, RoutedEventArgs e)
 		{
 			this.ShowReading(this.currentDate, true);
 		}
 
-		private void RadEvening_Checked(object e, RoutedEventArgs o)
+		private void RadEvening_Checked(object sender, RoutedEventArgs e)
 		{
 			this.ShowReading(this.currentDate, false);
 		}
 
-		private void ShowReading(DateTime e, bool o)
+		private void ShowReading(DateTime date, bool morning)
 		{
 			if (DesignerProperties.GetIsInDesignMode(this))
 			{
@@ -51,26 +51,24 @@ namespace BibleReader.Views
 				// Skips the reload when neither date nor period changed, so the Loaded handler's
 				// check of Morning loads nothing and the reading first appears when today's date
 				// is set.
-				if (e != this.currentDate || o != this.isMorning)
+				if (date != this.currentDate || morning != this.isMorning)
 				{
 					FileDb db = null;
 					try
 					{
 						// State is stored before the lookup, so after a failed load the same date
 						// and period are not retried until one of them changes.
-						this.isMorning = o;
-						this.currentDate = e;
+						this.isMorning = morning;
+						this.currentDate = date;
 						string period = Resources2.StringTable.Hm6EIAljY9(5154);
-						if (o)
+						if (morning)
 						{
 							period = Resources2.StringTable.Hm6EIAljY9(5160);
 						}
-						string dayKey = string.Format(Resources2.StringTable.Hm6EIAljY9(5166), new object[]
-						{
+						string dayKey = string.Format(Resources2.StringTable.Hm6EIAljY9(5166),
 							this.currentDate.Month.ToString(Resources2.StringTable.Hm6EIAljY9(5188)),
 							this.currentDate.Day.ToString(Resources2.StringTable.Hm6EIAljY9(5188)),
-							period
-						});
+							period);
 						db = BibleReader.Windows.MainFrm.Instance.OpenBookDatabase(Resources2.StringTable.Hm6EIAljY9(5196));
 						string s = string.Format(Resources2.StringTable.Hm6EIAljY9(5216), dayKey);
 						FilterExpressionGroup filter = FilterExpressionGroup.Parse(s);
@@ -78,7 +76,7 @@ namespace BibleReader.Views
 						// Throws when no record matches, and the error is shown by the catch
 						// below.
 						string xml = list[0][Resources2.StringTable.Hm6EIAljY9(2554)].ToString();
-						this.DailyReaderDoc.Document = (XamlReader.Parse(xml) as FlowDocument);
+						this.DailyReaderDoc.Document = XamlReader.Parse(xml) as FlowDocument;
 					}
 					catch (Exception ex)
 					{
@@ -101,29 +99,25 @@ namespace BibleReader.Views
 			}
 		}
 
-		private void BtnPrev_Click(object e, RoutedEventArgs o)
+		private void BtnPrev_Click(object sender, RoutedEventArgs e)
 		{
 			// Steps from the last shown date; setting the picker raises SelectedDateChanged, which
 			// does the load.
-			DateTime dateTime = this.currentDate.AddDays(-1.0);
-			this.DisplayDate.SelectedDate = new DateTime?(dateTime);
+			this.DisplayDate.SelectedDate = this.currentDate.AddDays(-1);
 		}
 
-		private void BtnNext_Click(object e, RoutedEventArgs o)
+		private void BtnNext_Click(object sender, RoutedEventArgs e)
 		{
-			DateTime dateTime = this.currentDate.AddDays(1.0);
-			this.DisplayDate.SelectedDate = new DateTime?(dateTime);
+			this.DisplayDate.SelectedDate = this.currentDate.AddDays(1);
 		}
 
-		private void DisplayDate_SelectedDateChanged(object e, SelectionChangedEventArgs o)
+		private void DisplayDate_SelectedDateChanged(object sender, SelectionChangedEventArgs e)
 		{
-			DateTime value;
 			DateTime? selectedDate = this.DisplayDate.SelectedDate;
 			// A cleared picker leaves the current reading shown.
-			if (selectedDate != null && this.DisplayDate.SelectedDate.Value != this.currentDate)
+			if (selectedDate != null && selectedDate.Value != this.currentDate)
 			{
-				value = this.DisplayDate.SelectedDate.Value;
-				this.ShowReading(value, this.RadMorning.IsChecked.Value);
+				this.ShowReading(selectedDate.Value, this.RadMorning.IsChecked.Value);
 			}
 		}
 	}

@@ -121,7 +121,7 @@ namespace BibleReader.Windows
       LocalSynchronizationContext = new System.Windows.Threading.DispatcherSynchronizationContext(System.Windows.Application.Current.Dispatcher);
       // Save context for access
       SynchronizationContext.SetSynchronizationContext(LocalSynchronizationContext);
-      LocalSynchronizationContext.Post((System.Threading.SendOrPostCallback)delegate
+      LocalSynchronizationContext.Post(delegate
       {
         BooksVw.PopulateTrees();
       }, null);
@@ -203,12 +203,12 @@ namespace BibleReader.Windows
 
           // Select all records in the books table that match the foreign link (bookID) in the FwgvLinks table.
           FilterExpression FwgvLinksFltr = FilterExpression.CreateInExpressionFromTable("BookID", FwgvLinks, "Link");
-          FileDbNs.Table Vl = DbKJV.SelectRecords(FwgvLinksFltr);
+          FileDbNs.Table Books = DbKJV.SelectRecords(FwgvLinksFltr);
           Record Vrs;
 
           // Pairs each link row with the KJV row whose BookID equals its Link. Link rows with no
           // matching book are dropped, so the result can hold fewer rows than FwgvLinks.Count.
-          var QueryResult = FwgvLinks.Join(Vl, o => o["Link"], i => i["BookID"], (o, i) => new { BookID = i["BookID"], Name = i["Name"], Chapter = o["Chapter"], Verse = o["Verse"], Text = o["Text"] });
+          var QueryResult = FwgvLinks.Join(Books, o => o["Link"], i => i["BookID"], (o, i) => new { BookID = i["BookID"], Name = i["Name"], Chapter = o["Chapter"], Verse = o["Verse"], Text = o["Text"] });
 
           Fields Flds = new Fields(5);
           Flds.Add(new Field("Link", DataTypeEnum.Int32, 0));
