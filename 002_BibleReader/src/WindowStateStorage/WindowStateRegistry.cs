@@ -14,55 +14,54 @@ namespace WindowStateStorage {
         /// the subkey is missing, and then the settings are left untouched.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static bool TryLoadWindowState(object e, object o) {
-            bool z = default(bool); RegistryKey aa = default(RegistryKey);
-            z = false;
-            aa = null; try {
+        internal static bool TryLoadWindowState(object settings, object keyName) {
+            bool loaded = false; RegistryKey key = null;
+            try {
                 try {
                     // OpenSubKey returns null for a missing subkey, which skips all reads without
                     // raising an error.
-                    aa = (RegistryKey)OpenRegistryKey(Registry.CurrentUser, o); if (aa != null) {
+                    key = (RegistryKey)OpenRegistryKey(Registry.CurrentUser, keyName); if (key != null) {
                         // Each name index here must match the one used for the same field in
                         // SaveWindowState. A missing value falls back to its default: 600 wide,
                         // 400 high, at 0,0, splitter at 100, Normal state. If a conversion throws
                         // partway, the fields already set keep their new values and the result
                         // stays false.
-                        SetPlacementWidth(GetWindowPlacement(e), ToFloat(ReadValue(aa, Resources2.StringTable.Hm6EIAljY9(2270), 600))); SetPlacementHeight(GetWindowPlacement(e), ToFloat(ReadValue(aa, Resources2.StringTable.Hm6EIAljY9(2276), 400))); SetPlacementLeft(GetWindowPlacement(e), ToFloat(ReadValue(aa, Resources2.StringTable.Hm6EIAljY9(2282), 0))); SetPlacementTop(GetWindowPlacement(e), ToFloat(ReadValue(aa, Resources2.StringTable.Hm6EIAljY9(2288), 0))); SetSplitterPos(e, ToFloat(ReadValue(aa, Resources2.StringTable.Hm6EIAljY9(2294), 100))); SetWindowState(GetWindowPlacement(e), (WindowState)ToInt(ReadValue(aa, Resources2.StringTable.Hm6EIAljY9(2320), WindowState.Normal))); z = true; } } catch (Exception ab) {
+                        SetPlacementWidth(GetWindowPlacement(settings), ToFloat(ReadValue(key, Resources2.StringTable.Hm6EIAljY9(2270), 600))); SetPlacementHeight(GetWindowPlacement(settings), ToFloat(ReadValue(key, Resources2.StringTable.Hm6EIAljY9(2276), 400))); SetPlacementLeft(GetWindowPlacement(settings), ToFloat(ReadValue(key, Resources2.StringTable.Hm6EIAljY9(2282), 0))); SetPlacementTop(GetWindowPlacement(settings), ToFloat(ReadValue(key, Resources2.StringTable.Hm6EIAljY9(2288), 0))); SetSplitterPos(settings, ToFloat(ReadValue(key, Resources2.StringTable.Hm6EIAljY9(2294), 100))); SetWindowState(GetWindowPlacement(settings), (WindowState)ToInt(ReadValue(key, Resources2.StringTable.Hm6EIAljY9(2320), WindowState.Normal))); loaded = true; } } catch (Exception ex) {
                     // Read errors are reported to the user and not rethrown, so start-up goes on
                     // with whatever was loaded.
-                    ShowMessage(BibleReader.Windows.MainFrm.Instance, GetExceptionMessage(ab), null, MessageBoxButton.OK, MessageBoxImage.Error); } } finally { if (aa != null) {
+                    ShowMessage(BibleReader.Windows.MainFrm.Instance, GetExceptionMessage(ex), null, MessageBoxButton.OK, MessageBoxImage.Error); } } finally { if (key != null) {
                     // The key is closed on every path, including after a caught error.
-                    CloseRegistryKey(aa); } } return z; }
+                    CloseRegistryKey(key); } } return loaded; }
 
         /// <summary>
         /// Creates the subkey if needed and overwrites all six values. Errors are shown to the user
         /// and not rethrown.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static void SaveWindowState(object e, object o) {
-            RegistryKey z = default(RegistryKey);
-            z = null; try {
+        internal static void SaveWindowState(object settings, object keyName) {
+            RegistryKey key = null;
+            try {
                 try {
                     // SetValue stores the int state as a DWORD and each float as a string made by
                     // ToString. A write that throws leaves the earlier values already written.
-                    z = (RegistryKey)CreateRegistryKey(Registry.CurrentUser, o); WriteValue(z, Resources2.StringTable.Hm6EIAljY9(2320), (int)GetWindowState(GetWindowPlacement(e))); WriteValue(z, Resources2.StringTable.Hm6EIAljY9(2294), GetSplitterPos(e)); WriteValue(z, Resources2.StringTable.Hm6EIAljY9(2270), GetPlacementWidth(GetWindowPlacement(e))); WriteValue(z, Resources2.StringTable.Hm6EIAljY9(2276), GetPlacementHeight(GetWindowPlacement(e))); WriteValue(z, Resources2.StringTable.Hm6EIAljY9(2282), GetPlacementLeft(GetWindowPlacement(e))); WriteValue(z, Resources2.StringTable.Hm6EIAljY9(2288), GetPlacementTop(GetWindowPlacement(e))); } catch (Exception aa) { ShowMessage(BibleReader.Windows.MainFrm.Instance, GetExceptionMessage(aa), null, MessageBoxButton.OK, MessageBoxImage.Error); } } finally { if (z != null) { CloseRegistryKey(z); } } }
+                    key = (RegistryKey)CreateRegistryKey(Registry.CurrentUser, keyName); WriteValue(key, Resources2.StringTable.Hm6EIAljY9(2320), (int)GetWindowState(GetWindowPlacement(settings))); WriteValue(key, Resources2.StringTable.Hm6EIAljY9(2294), GetSplitterPos(settings)); WriteValue(key, Resources2.StringTable.Hm6EIAljY9(2270), GetPlacementWidth(GetWindowPlacement(settings))); WriteValue(key, Resources2.StringTable.Hm6EIAljY9(2276), GetPlacementHeight(GetWindowPlacement(settings))); WriteValue(key, Resources2.StringTable.Hm6EIAljY9(2282), GetPlacementLeft(GetWindowPlacement(settings))); WriteValue(key, Resources2.StringTable.Hm6EIAljY9(2288), GetPlacementTop(GetWindowPlacement(settings))); } catch (Exception ex) { ShowMessage(BibleReader.Windows.MainFrm.Instance, GetExceptionMessage(ex), null, MessageBoxButton.OK, MessageBoxImage.Error); } } finally { if (key != null) { CloseRegistryKey(key); } } }
 
         /// <summary>
         /// The key is opened read-only.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static object OpenRegistryKey(object e, object o) {
-            return ((RegistryKey)e).OpenSubKey((string)o);
+        internal static object OpenRegistryKey(object parent, object name) {
+            return ((RegistryKey)parent).OpenSubKey((string)name);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static object GetWindowPlacement(object e) {
-            return ((BibleReader.Classes.WindowSettings)e).WindowPlacement;
+        internal static object GetWindowPlacement(object settings) {
+            return ((BibleReader.Classes.WindowSettings)settings).WindowPlacement;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static object ReadValue(object e, object o, object z) {
-            return ((RegistryKey)e).GetValue((string)o, z);
+        internal static object ReadValue(object key, object name, object defaultValue) {
+            return ((RegistryKey)key).GetValue((string)name, defaultValue);
         }
 
         /// <summary>
@@ -70,104 +69,104 @@ namespace WindowStateStorage {
         /// decimal separator may not read back under another.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static float ToFloat(object e) {
-            return System.Convert.ToSingle(e);
+        internal static float ToFloat(object value) {
+            return System.Convert.ToSingle(value);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static void SetPlacementWidth(object e, float value) {
-            ((BibleReader.Classes.WindowPlacement)e).Width = value;
+        internal static void SetPlacementWidth(object placement, float value) {
+            ((BibleReader.Classes.WindowPlacement)placement).Width = value;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static void SetPlacementHeight(object e, float value) {
-            ((BibleReader.Classes.WindowPlacement)e).Height = value;
+        internal static void SetPlacementHeight(object placement, float value) {
+            ((BibleReader.Classes.WindowPlacement)placement).Height = value;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static void SetPlacementLeft(object e, float value) {
-            ((BibleReader.Classes.WindowPlacement)e).Left = value;
+        internal static void SetPlacementLeft(object placement, float value) {
+            ((BibleReader.Classes.WindowPlacement)placement).Left = value;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static void SetPlacementTop(object e, float value) {
-            ((BibleReader.Classes.WindowPlacement)e).Top = value;
+        internal static void SetPlacementTop(object placement, float value) {
+            ((BibleReader.Classes.WindowPlacement)placement).Top = value;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static void SetSplitterPos(object e, float value) {
-            ((BibleReader.Classes.WindowSettings)e).SplitterPos = value;
+        internal static void SetSplitterPos(object settings, float value) {
+            ((BibleReader.Classes.WindowSettings)settings).SplitterPos = value;
         }
 
         /// <summary>
         /// Converts the stored DWORD, or the boxed WindowState default when the value is absent.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static int ToInt(object e) {
-            return System.Convert.ToInt32(e);
+        internal static int ToInt(object value) {
+            return System.Convert.ToInt32(value);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static void SetWindowState(object e, WindowState value) {
-            ((BibleReader.Classes.WindowPlacement)e).WindowState = value;
+        internal static void SetWindowState(object placement, WindowState value) {
+            ((BibleReader.Classes.WindowPlacement)placement).WindowState = value;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static object GetExceptionMessage(object e) {
-            return ((Exception)e).Message;
+        internal static object GetExceptionMessage(object exception) {
+            return ((Exception)exception).Message;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static MessageBoxResult ShowMessage(object e, object o, object z, MessageBoxButton aa, MessageBoxImage ab) {
-            return System.Windows.MessageBox.Show((Window)e, (string)o, (string)z, aa, ab);
+        internal static MessageBoxResult ShowMessage(object owner, object text, object caption, MessageBoxButton button, MessageBoxImage icon) {
+            return System.Windows.MessageBox.Show((Window)owner, (string)text, (string)caption, button, icon);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static void CloseRegistryKey(object e) {
-            ((RegistryKey)e).Close();
+        internal static void CloseRegistryKey(object key) {
+            ((RegistryKey)key).Close();
         }
 
         /// <summary>
         /// Opens the subkey for writing, creating it first if it does not exist.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static object CreateRegistryKey(object e, object o) {
-            return ((RegistryKey)e).CreateSubKey((string)o);
+        internal static object CreateRegistryKey(object parent, object name) {
+            return ((RegistryKey)parent).CreateSubKey((string)name);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static WindowState GetWindowState(object e) {
-            return ((BibleReader.Classes.WindowPlacement)e).WindowState;
+        internal static WindowState GetWindowState(object placement) {
+            return ((BibleReader.Classes.WindowPlacement)placement).WindowState;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static void WriteValue(object e, object o, object z) {
-            ((RegistryKey)e).SetValue((string)o, z);
+        internal static void WriteValue(object key, object name, object value) {
+            ((RegistryKey)key).SetValue((string)name, value);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static float GetSplitterPos(object e) {
-            return ((BibleReader.Classes.WindowSettings)e).SplitterPos;
+        internal static float GetSplitterPos(object settings) {
+            return ((BibleReader.Classes.WindowSettings)settings).SplitterPos;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static float GetPlacementWidth(object e) {
-            return ((BibleReader.Classes.WindowPlacement)e).Width;
+        internal static float GetPlacementWidth(object placement) {
+            return ((BibleReader.Classes.WindowPlacement)placement).Width;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static float GetPlacementHeight(object e) {
-            return ((BibleReader.Classes.WindowPlacement)e).Height;
+        internal static float GetPlacementHeight(object placement) {
+            return ((BibleReader.Classes.WindowPlacement)placement).Height;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static float GetPlacementLeft(object e) {
-            return ((BibleReader.Classes.WindowPlacement)e).Left;
+        internal static float GetPlacementLeft(object placement) {
+            return ((BibleReader.Classes.WindowPlacement)placement).Left;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static float GetPlacementTop(object e) {
-            return ((BibleReader.Classes.WindowPlacement)e).Top;
+        internal static float GetPlacementTop(object placement) {
+            return ((BibleReader.Classes.WindowPlacement)placement).Top;
         }
     }
 }
