@@ -112,14 +112,12 @@ namespace EasyScript
         /// The id is the current count, so ids run 0, 1, 2 ... when the table starts empty.
         /// Dictionary.Add throws if that id is already present. bFirstOutput is not used.
         /// </summary>
-        private void FlushAccumulator(StringBuilder genSked, StringBuilder sCollectText, Boolean bFirstOutput)
+        private void FlushAccumulator(StringBuilder sbGen, StringBuilder sCollectText, Boolean bFirstOutput)
         {
-            int iId = 0;
-            iId = this.mFragments.Count;
+            int iId = this.mFragments.Count;
             this.mFragments.Add(iId, sCollectText.ToString());
             sCollectText.Length = 0;
-            string genApp = String.Format("Host.Write(out[{0}]);\r\n", iId.ToString());
-            genSked.Append(genApp);
+            sbGen.Append(String.Format("Host.Write(out[{0}]);\r\n", iId));
         }
 
         /// <summary>
@@ -431,7 +429,7 @@ namespace EasyScript
         /// </summary>
         private bool ParseDirective(string sBasePath, string sScript, ref int i, int nLen, Dictionary<string, int> includes, ref bool bCollectTextToOutput, int nIncludeLevel)
         {
-            bool bError = false;
+            bool bHandled = false;
             bool bInclude = false;
 
             int j = i;
@@ -442,7 +440,7 @@ namespace EasyScript
                 j++;  // skip '#'
                 if (!SkipWhiteSpace(sScript, ref j))
                 {
-                    return bError;
+                    return bHandled;
                 }
 
                 while (j < nLen && sScript[j] != ' ' && sScript[j] != '=' && sScript[j] != '\t' && sScript[j] != '\r' && sScript[j] != '\n')
@@ -455,7 +453,7 @@ namespace EasyScript
                     String sDir = sDirective.ToString();
 
                     sDirective.Length = 0;
-                    String sParms = "";
+                    String sIncFile = "";
 
                     // collect the rest of the line
                     int e = j;
@@ -472,13 +470,13 @@ namespace EasyScript
                     }
                     // Quotes and '=' split the argument, and the first non-empty piece is the
                     // path. For example, #include "a.inc" gives a.inc.
-                    string[] aworda = sDirective.ToString().Split("\"='".ToCharArray());
-                    if (aworda.Length == 0)
-                        return bError;
+                    string[] aWords = sDirective.ToString().Split("\"='".ToCharArray());
+                    if (aWords.Length == 0)
+                        return bHandled;
 
                     // strip quotes
                     string sParm = null;
-                    foreach (string sW in aworda)
+                    foreach (string sW in aWords)
                     {
                         if (sW.Length > 0)
                         {
@@ -491,7 +489,7 @@ namespace EasyScript
                     if (String.Compare(sDir, "include", true) == 0)
                     {
                         bInclude = true;
-                        sParms = sParm ?? "";
+                        sIncFile = sParm ?? "";
                     }
                     else
                     {
@@ -509,7 +507,7 @@ namespace EasyScript
                     {
 
                         i = j;
-                        bError = true;
+                        bHandled = true;
                         if (!bInclude)
                         {
                             while (i < nLen)
@@ -518,30 +516,29 @@ namespace EasyScript
                                     break;
                                 i++;
                             }
-                            return bError;
+                            return bHandled;
                         }
 
                         // normalize the path
-                        sParms = sParms.ToLower().Replace('\\', '/');
+                        sIncFile = sIncFile.ToLower().Replace('\\', '/');
 
-                        // processing a rooted path
-                        bool bRooted = false;
+                        // reading the include from disk
+                        bool bFromDisk = false;
 
                         string sScriptData = null;
 
                         // is someone else trying to fetch this path, e.g. ASP.Net hosted
-                        bError = FireRequestScript(sParms, out sScriptData);
-                        if (!bError && sScriptData != null && sScriptData.Length > 0)
+                        if (!FireRequestScript(sIncFile, out sScriptData) && sScriptData != null && sScriptData.Length > 0)
                         {
-                            string sErr = String.Format("Error retrieving #include script: {0}\r\n\r\n{1}", sParms, sScriptData);
+                            string sErr = String.Format("Error retrieving #include script: {0}\r\n\r\n{1}", sIncFile, sScriptData);
                             mGen.Append("\r\n\r\n");
                             mGen.Append(sErr);
                             throw new Exception(sErr);
                         }
 
                         // No handler text means the file is read from disk.
-                        bRooted = sScriptData == null || sScriptData.Length == 0;
-                        if (bRooted)
+                        bFromDisk = sScriptData == null || sScriptData.Length == 0;
+                        if (bFromDisk)
                         {
                             // for the include path, the basepath is set as the default
                             // path before each include (relative to includes)
@@ -559,17 +556,17 @@ namespace EasyScript
                                 sBasePath = this.mBasePath;
                             }
 
-                            sParms = MapPath(sParms,sBasePath);
-                            if (!File.Exists(sParms))
+                            sIncFile = MapPath(sIncFile,sBasePath);
+                            if (!File.Exists(sIncFile))
                             {
-                                string sErr = String.Format("Error retrieving #include script:\r\n\r\n{0}", sParms);
+                                string sErr = String.Format("Error retrieving #include script:\r\n\r\n{0}", sIncFile);
                                 mGen.Append("\r\n\r\n");
                                 mGen.Append(sErr);
                                 throw new Exception(sErr);
                             }
 
                             // Detects the file encoding from its byte order mark.
-                            using (StreamReader sr = new StreamReader(sParms, true))
+                            using (StreamReader sr = new StreamReader(sIncFile, true))
                             {
                                 sScriptData = sr.ReadToEnd();
                             }
@@ -581,28 +578,27 @@ namespace EasyScript
                         // A path already present includes itself, directly or through others.
                         // Each path is taken out again when its parse ends, so the same file can be
                         // included more than once in turn.
-                        bError = includes.TryGetValue(sParms, out nStamp);
-                        if (bError)
+                        if (includes.TryGetValue(sIncFile, out nStamp))
                         {
-                            string sErr = String.Format("Recursive #include script:\r\n\r\n{0}", sParms);
+                            string sErr = String.Format("Recursive #include script:\r\n\r\n{0}", sIncFile);
                             mGen.Append("\r\n\r\n");
                             mGen.Append(sErr);
                             throw new Exception(sErr);
                         }
-                        includes.Add(sParms, nStamp);
-                        int nLast = sParms.LastIndexOf('/');
+                        includes.Add(sIncFile, nStamp);
+                        int nLast = sIncFile.LastIndexOf('/');
                         // Nested includes resolve relative to the including file's folder, e.g.
                         // c:/s/inc/a.inc gives c:/s/inc.
-                        string sCurPath = nLast < 0 ? sParms : sParms.Substring(0, nLast);
+                        string sCurPath = nLast < 0 ? sIncFile : sIncFile.Substring(0, nLast);
 
                         ParseScript(sCurPath, sScriptData, sScriptData.Length, includes, ++nIncludeLevel, ref bCollectTextToOutput, true);
-                        includes.Remove(sParms);
-                        bError = true;
+                        includes.Remove(sIncFile);
+                        bHandled = true;
                     }
                 }
             }
             
-            return bError;
+            return bHandled;
         }
 
         /// <summary>
