@@ -210,9 +210,7 @@ namespace EasyScript
 
         public string XmlEscape(string sStringToEscape)
         {
-            string sOut = SecurityElement.Escape(sStringToEscape);
-
-            return sOut;
+            return SecurityElement.Escape(sStringToEscape);
         }
 
         /// <summary>
@@ -271,13 +269,11 @@ namespace EasyScript
         {
             if (obj.GetType() == typeof(Byte[]))
             {
-                string str = System.Text.Encoding.UTF8.GetString((System.Byte[])obj);
-                this.mWriter.Write(str);
+                this.mWriter.Write(System.Text.Encoding.UTF8.GetString((System.Byte[])obj));
             }
             else if (obj.GetType() == typeof(Char[]))
             {
-                string str = new String((Char[])obj);
-                this.mWriter.Write(str);
+                this.mWriter.Write(new String((Char[])obj));
             }
             else
             {
@@ -297,8 +293,7 @@ namespace EasyScript
             // don't use 'Length' because it doesn't contract when 'SetLength(0)'
             // is used to clear the buffer
             //
-            string str = System.Text.Encoding.UTF8.GetString(aBytes, 0, (int)this.Position);
-            return str;
+            return System.Text.Encoding.UTF8.GetString(aBytes, 0, (int)this.Position);
         }
     }
 }

@@ -192,8 +192,7 @@ namespace EasyScript
       }
       catch ( Exception ex )
       {
-        EasyScriptException ex2 = new EasyScriptException( ex );
-        throw ex2;
+        throw new EasyScriptException(ex);
       }
     }
 
@@ -211,8 +210,7 @@ namespace EasyScript
       }
       catch (Exception ex)
       {
-        EasyScriptException ex2 = new EasyScriptException(ex);
-        throw ex2;
+        throw new EasyScriptException(ex);
       }
       return PrepareScript(sScriptText);
     }
@@ -227,8 +225,7 @@ namespace EasyScript
       }
       catch ( Exception ex )
       {
-        EasyScriptException ex2 = new EasyScriptException( ex );
-        throw ex2;
+        throw new EasyScriptException(ex);
       }
     }
 
@@ -246,8 +243,7 @@ namespace EasyScript
       }
       catch ( Exception ex )
       {
-        EasyScriptException ex2 = new EasyScriptException( ex );
-        throw ex2;
+        throw new EasyScriptException(ex);
       }
       return CompileScript( sScriptText );
     }
@@ -283,8 +279,7 @@ namespace EasyScript
       }
       catch ( Exception ex )
       {
-        EasyScriptException ex2 = new EasyScriptException( ex );
-        throw ex2;
+        throw new EasyScriptException(ex);
       }
       finally
       {
@@ -335,8 +330,7 @@ namespace EasyScript
       }
       catch ( Exception ex )
       {
-        EasyScriptException ex2 = new EasyScriptException( ex );
-        throw ex2;
+        throw new EasyScriptException(ex);
       }
       return RunScript(sScriptText, parameters, sScriptFileName);
     }
@@ -362,8 +356,7 @@ namespace EasyScript
         }
         catch ( Exception ex )
         {
-          EasyScriptException ex2 = new EasyScriptException( ex );
-          throw ex2;
+          throw new EasyScriptException(ex);
         }
       }
       return RunScriptEditor( sScriptFileName, sScriptText, parameters);
@@ -377,14 +370,11 @@ namespace EasyScript
     {
       try
       {
-        Guid g = new Guid("3126B078-5F0A-47D1-B1DD-81989668F3D0");
-
-				return scriptGen.GenScript(strBasePath, sScript, bStartInScript, theOutputList, g.ToString());
+				return scriptGen.GenScript(strBasePath, sScript, bStartInScript, theOutputList, new Guid("3126B078-5F0A-47D1-B1DD-81989668F3D0").ToString());
 			}
 			catch ( Exception ex )
 			{
-        EasyScriptException ex2 = new EasyScriptException( ex );
-        throw ex2;
+        throw new EasyScriptException(ex);
       }
     }
 
