@@ -122,7 +122,7 @@ namespace EasyScript
             this.ShowInTaskbar = false;
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = "EasyScript Licensing";
-            this.Load += new System.EventHandler(this.LogDlg_Load);
+            this.Load += new System.EventHandler(this.LicenseDlg_Load);
             this.ResumeLayout(false);
             this.PerformLayout();
 

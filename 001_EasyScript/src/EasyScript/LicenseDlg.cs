@@ -59,7 +59,7 @@ namespace EasyScript
         /// <summary>
         /// Fills both boxes when the form loads, not in the constructor.
         /// </summary>
-        private void LogDlg_Load(object sender, EventArgs e)
+        private void LicenseDlg_Load(object sender, EventArgs e)
         {
             // default
             this.TxtMachineCode.Text = Licensing.GetMachineCode(PRODUCT, this.mProdKey);
